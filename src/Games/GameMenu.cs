@@ -1,0 +1,100 @@
+namespace ITCrowdGame.Games
+{
+	using System;
+	using System.Drawing;
+	using System.Windows.Forms;
+	
+	/// <summary>
+	/// Scrolling game menu: drags move the list, and a release keeps some momentum that slows by 1
+	/// px per frame.
+	/// </summary>
+	public class GameMenu : GameBase
+	{
+		Menu Menu;
+		float MouseMenuOffset;
+		float MenuOffset;
+		Point StartDragMousePosition = new Point();
+		Point PreviousMousePosition = new Point();
+		Point MouseSpeed = new Point();
+		
+		public GameMenu(Menu menu)
+		{
+			Menu = menu;
+		}
+		
+		public override GameProperties Properties
+		{
+			// A new properties object is built on each read, fixed at 50 FPS.
+			get { var p = new GameProperties(); p.FPS = 50; return p; }
+		}
+		
+		protected override void OnPaintInBuffer(PaintEventArgs e)
+		{
+			MenuOffset += MouseSpeed.Y;
+			// The offset wraps at twice the height so a long fling does not grow without limit.
+			MenuOffset %= 2 * Height;
+			if (MouseSpeed.Y != 0)
+				MouseSpeed.Y = MouseSpeed.Y - System.Math.Sign(MouseSpeed.Y);
+			
+			e.Graphics.Clear(Color.Black);
+			
+			for(var i = 0 ; i < Menu.MenuItems.Count ; i++)
+			{
+				var miu = Menu.MenuItems[i] as GameMenuItem;
+				if (miu == null)
+					continue;
+				
+				// Items are 50 px apart and wrap around the screen height.
+				float offsetText = (i*50 + MenuOffset + MouseMenuOffset) % Height;
+				e.Graphics.DrawString(miu.Text, new Font(FontFamily.GenericSerif, 30, FontStyle.Bold), new SolidBrush(Color.Blue), 5, offsetText);
+			}
+		}
+		
+		protected override void OnMouseDown(MouseEventArgs e)
+		{
+			base.OnMouseDown(e);
+			
+			StartDragMousePosition.X = e.X;
+			StartDragMousePosition.Y = e.Y;
+			MouseSpeed = new Point();
+		}
+		
+		protected override void OnMouseMove(MouseEventArgs e)
+		{
+			base.OnMouseMove(e);
+			
+			// Speed is only updated when both coordinates changed and a previous point exists; the
+			// (0,0) reset value means no previous point.
+			if (PreviousMousePosition.X != 0 && PreviousMousePosition.Y != 0 && PreviousMousePosition.Y != e.Y && PreviousMousePosition.X != e.X)
+			{
+				MouseSpeed.X = e.X - PreviousMousePosition.X;
+				MouseSpeed.Y = e.Y - PreviousMousePosition.Y;
+			}
+			PreviousMousePosition.X = e.X;
+			PreviousMousePosition.Y = e.Y;
+			
+			MouseMenuOffset = (int)(e.Y - StartDragMousePosition.Y);
+		}
+		
+		protected override void OnMouseUp(MouseEventArgs e)
+		{	
+			base.OnMouseUp(e);
+			MenuOffset += MouseMenuOffset;
+			PreviousMousePosition = new Point();
+			MouseMenuOffset = 0;
+		}
+		
+		public event EventHandler OnSelectGame;
+		protected override void OnClick(EventArgs e)
+		{
+			base.OnClick(e);
+			
+			// The pressed row is worked out from the drag start, taking off the scroll offset, at
+			// 50 px per row.
+			int selectedIndex = (int)(StartDragMousePosition.Y - MenuOffset - MouseMenuOffset) / 50;
+			
+			if (selectedIndex >= 0 && selectedIndex < Menu.MenuItems.Count && OnSelectGame != null)
+				OnSelectGame(Menu.MenuItems[selectedIndex], e);
+		}
+	}
+}

@@ -1,0 +1,10 @@
+namespace ITCrowdGame.UI
+{
+    /// <summary>
+    /// Members are used exactly as spelled.
+    /// </summary>
+    public enum Charater
+    {
+        Moss
+    }
+}
