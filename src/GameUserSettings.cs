@@ -1,5 +1,5 @@
 using System;
-using LorraVelLib.Configuration;
+using GCraoLib.Configuration;
 
 namespace ITCrowdGame
 {

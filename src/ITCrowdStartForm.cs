@@ -15,7 +15,6 @@ using ITCrowdGame.Games;
 using ITCrowdGame.Games.BubblePloc;
 using ITCrowdGame.Games.Fall;
 using ITCrowdGame.Games.ShapeIn;
-using OpenNETCF.Windows.Forms;
 using OpenNETCF.Reflection;
 
 namespace ITCrowdGame

@@ -2,9 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using Microsoft.WindowsMobile.DirectX;
-using Microsoft.WindowsMobile.DirectX.Direct3D;
 
-using LorraVelLib.Media.Imaging;
+using GCraoLib.Media.Imaging;
 
 using ITCrowdGame.Games.BubblePloc;
 

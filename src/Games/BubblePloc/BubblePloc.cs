@@ -4,7 +4,6 @@ namespace ITCrowdGame.Games.BubblePloc
     using System.Drawing;
     using System.Drawing.Imaging;
     using System.Windows.Forms;
-    using ITCrowdGame.Utils;
     using System.Collections.Generic;
     using GCraoLib.Media.Imaging;
 

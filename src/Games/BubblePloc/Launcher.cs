@@ -2,7 +2,7 @@ using System;
 using System.Drawing;
 using Microsoft.WindowsMobile.DirectX;
 using ITCrowdGame.Games.BubblePloc;
-using LorraVelLib.Media.Imaging;
+using GCraoLib.Media.Imaging;
 
 namespace ITCrowdGame.Games.BubblePloc
 {

@@ -1,0 +1,9 @@
+namespace ITCrowdGame.Games
+{
+    /// <summary>
+    /// What every game is; nothing is called through it.
+    /// </summary>
+    public interface IGame
+    {
+    }
+}
