@@ -118,6 +118,8 @@ namespace ITCrowdGame
             GenerateGamesMenu(this.menuItemGames);
             GameMenu _gameMenu = new GameMenu(this.menuItemGames);
             _gameMenu.OnSelectGame += new EventHandler(menuGame_Click);
+            // StartGame blocks in the picker's frame loop, so it runs once the window is shown.
+            this.BeginInvoke(new MethodInvoker(delegate { StartGame(_gameMenu); }));
         }
 
         /// <summary>
@@ -193,6 +195,24 @@ namespace ITCrowdGame
             aboutForm.ShowDialog();
         }
 
+        /// <summary>
+        /// Shows the best score of each game in the Games menu, pausing a running game first as
+        /// About does.
+        /// </summary>
+        private void menuItemHighScores_Click(object sender, EventArgs e)
+        {
+            if (_currentGame != null && !_currentGame.Paused)
+            {
+                menuItemPause_Click(sender, e);
+            }
+            string scores = "";
+            foreach (MenuItem item in menuItemGames.MenuItems)
+            {
+                scores += item.Text + ": " + (UserSettings.Get(item.Text + ".BestScore") ?? 0) + "\r\n";
+            }
+            MessageBox.Show(scores, "Highscores");
+        }
+
         private void menuGame_Click(object sender, EventArgs e)
         {
             StartGame((GameBase)((GameMenuItem)sender).Game.GetConstructor(new Type[] { }).Invoke(null));
@@ -211,12 +231,13 @@ namespace ITCrowdGame
 
             this.Text = this._currentGame.Properties.Name;
 
-            this._currentGame.Focus();
-
             // Tilt polling runs only when the game supports it and the user setting allows it.
             this.timerGSensor.Enabled = _currentGame.Properties.GSensorCompatible && GameUserSettings.GSensor;
 
             this.Controls.Add(_currentGame);
+
+            // Only a control that has a parent can take the focus.
+            this._currentGame.Focus();
 
             this._currentGame.Start();
         }
@@ -295,6 +316,7 @@ namespace ITCrowdGame
             // menuItemHighScores
             // 
             this.menuItemHighScores.Text = "&Highscores...";
+            this.menuItemHighScores.Click += new System.EventHandler(this.menuItemHighScores_Click);
             // 
             // menuItem2
             // 

@@ -18,6 +18,8 @@ static class Host
     public static ITCrowdStartForm NewForm()
     {
         File.Delete(UserSettings.FileName);
+        // The pointer is kept off the games: a mouse over a game steers it.
+        Cursor.Position = new System.Drawing.Point(0, 0);
         return new ITCrowdStartForm();
     }
 
@@ -56,9 +58,41 @@ static class Host
         throw new ArgumentException(text);
     }
 
+    /// <summary>
+    /// A step that starts a game from Menu > Games; it blocks in the game's frame loop while
+    /// the next steps run.
+    /// </summary>
+    public static Action Start(ITCrowdStartForm form, string game)
+    {
+        return delegate
+        {
+            foreach (MenuItem item in Item(form, "&Games").MenuItems)
+                if (item.Text == game) item.PerformClick();
+        };
+    }
+
     public static GameBase Game(ITCrowdStartForm form)
     {
         return form.Controls.Count > 0 ? (GameBase)form.Controls[0] : null;
+    }
+
+    public static object Field(object target, string name)
+    {
+        return FieldInfo(target, name).GetValue(target);
+    }
+
+    public static void SetField(object target, string name, object value)
+    {
+        FieldInfo(target, name).SetValue(target, value);
+    }
+
+    private static FieldInfo FieldInfo(object target, string name)
+    {
+        for (Type type = target.GetType(); ; type = type.BaseType)
+        {
+            FieldInfo field = type.GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance);
+            if (field != null) return field;
+        }
     }
 
     /// <summary>

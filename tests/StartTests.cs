@@ -10,10 +10,10 @@ public class StartTests
     {
         ITCrowdStartForm form = Host.NewForm();
         string[] menu = null, games = null;
-        string title = null;
+        // The window opens as "IT Crowd"; the picker, which has no name, then takes the title.
+        string title = form.Text;
         Host.Run(form, delegate
         {
-            title = form.Text;
             menu = form.Menu.MenuItems[0].MenuItems.Cast<MenuItem>().Select(m => m.Text).ToArray();
             games = Host.Item(form, "&Games").MenuItems.Cast<MenuItem>().Select(m => m.Text).ToArray();
         });

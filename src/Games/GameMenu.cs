@@ -62,6 +62,10 @@ namespace ITCrowdGame.Games
 		protected override void OnMouseMove(MouseEventArgs e)
 		{
 			base.OnMouseMove(e);
+			// A touch screen only sends moves while pressed; a mouse also sends them while it
+			// hovers, and those are no drag.
+			if (e.Button == MouseButtons.None)
+				return;
 			
 			// Speed is only updated when both coordinates changed and a previous point exists; the
 			// (0,0) reset value means no previous point.

@@ -48,8 +48,10 @@ namespace ITCrowdGame.Games.Fall {
 		protected override void OnLoad(object sender, EventArgs e)
 		{
 			base.OnLoad(sender, e);
-			// The tunnel is built on Resize, not here, because its start depends on ScreenCenter.
+			// The tunnel starts from ScreenCenter: it is built now that base.OnLoad has sized the
+			// control, and again on each Resize.
 			Resize += Fall_Resize;
+			Fall_Resize(this, e);
 			_moss = new Person(Charater.Moss);
 		}
 		
