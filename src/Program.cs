@@ -12,7 +12,11 @@ namespace ITCrowdGame
         static void Main()
         {
             // The message loop runs until the start form closes.
-            Application.Run(new ITCrowdStartForm());
+            ITCrowdStartForm form = new ITCrowdStartForm();
+            // Under Mono a game's frame loop (Application.DoEvents) swallows the quit message that
+            // closing the form posts, and the loop would wait for ever: the process ends with it.
+            form.Closed += delegate { Environment.Exit(0); };
+            Application.Run(form);
         }
     }
 }
