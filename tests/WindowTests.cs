@@ -36,8 +36,11 @@ public class WindowTests
                 Assert.Equal(-50f, (float)Host.Field(picker, "MenuOffset"));
                 // Hovering is no drag.
                 Host.Raise(picker, "OnMouseMove", Mouse(MouseButtons.None, 20));
-                // Row 1 (y 50 to 100) now shows the third game.
-                Host.Raise(picker, "OnMouseDown", Mouse(MouseButtons.Left, 60));
+                // A drag down that wraps the third row round to the top, where a tap starts it.
+                Host.Raise(picker, "OnMouseDown", Mouse(MouseButtons.Left, 20));
+                Host.Raise(picker, "OnMouseMove", Mouse(MouseButtons.Left, picker.Height - 30));
+                Host.Raise(picker, "OnMouseUp", Mouse(MouseButtons.Left, picker.Height - 30));
+                Host.Raise(picker, "OnMouseDown", Mouse(MouseButtons.Left, 20));
                 Host.Raise(picker, "OnClick", EventArgs.Empty);
             },
             delegate

@@ -93,9 +93,15 @@ namespace ITCrowdGame.Games
 		{
 			base.OnClick(e);
 			
-			// The pressed row is worked out from the drag start, taking off the scroll offset, at
-			// 50 px per row.
-			int selectedIndex = (int)(StartDragMousePosition.Y - MenuOffset - MouseMenuOffset) / 50;
+			// The pressed row is the one drawn under the drag start: 50 px high, placed and wrapped
+			// as OnPaintInBuffer draws it.
+			int selectedIndex = -1;
+			for(var i = 0 ; i < Menu.MenuItems.Count ; i++)
+			{
+				float offsetText = (i*50 + MenuOffset + MouseMenuOffset) % Height;
+				if (StartDragMousePosition.Y >= offsetText && StartDragMousePosition.Y < offsetText + 50)
+					selectedIndex = i;
+			}
 			
 			if (selectedIndex >= 0 && selectedIndex < Menu.MenuItems.Count && OnSelectGame != null)
 				OnSelectGame(Menu.MenuItems[selectedIndex], e);
