@@ -8,7 +8,7 @@ namespace ITCrowdGame
         /// <summary>
         /// Punto de entrada principal para la aplicación.
         /// </summary>
-        [MTAThread]
+        [STAThread]
         static void Main()
         {
             // The message loop runs until the start form closes.

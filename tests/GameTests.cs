@@ -93,6 +93,15 @@ public class GameTests
                 other.Impact = BubblePloc.INITIAL_BALL_RESISTANCE;
                 hit = ball(100, 100, new Vector2(0, -5));
                 Assert.Equal(Ball.MoveResult.Explode, hit.Move());
+
+                // A ball grown past the first size keeps a kernel inside it as it explodes.
+                Ball grown = ball(100, 200, new Vector2());
+                grown.SetTargetRadius(40, 21);
+                Graphics g = Graphics.FromImage(new Bitmap(game.Width, game.Height));
+                grown.Paint(g);
+                grown.StartExplode();
+                grown.Paint(g);
+                Assert.InRange(grown.KernelRadius, 1, grown.Radius);
             },
             Wait, Wait, Wait, Wait, Wait,
             delegate
@@ -115,6 +124,7 @@ public class GameTests
     {
         ITCrowdStartForm form = Host.NewForm();
         GameBase game = null;
+        double kept = 0;
         Host.Run(form, Host.Start(form, "Shape In"),
             delegate
             {
@@ -128,7 +138,23 @@ public class GameTests
                 Assert.Equal(chrono, game.Score);
                 Assert.Equal(2, game.Level);
                 Assert.Equal(ShapeIn.INITIAL_CHRONO + chrono, (int)Host.Field(game, "Chrono"));
-                Aim(game, (double)Host.Field(game, "ShapeAngle") + Math.PI);
+                // Two drags of almost a whole turn back: the rotation kept is beyond minus 2π.
+                for (int i = 0; i < 2; i++)
+                {
+                    Host.Raise(game, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 20, game.Height / 2 + 5, 0));
+                    Host.Raise(game, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 1, 20, game.Height / 2 - 5, 0));
+                    Host.Raise(game, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, 20, game.Height / 2 - 5, 0));
+                }
+                kept = (double)Host.Field(game, "UserCurrentDeltaAngle");
+                Assert.True(kept < -2 * Math.PI);
+                Aim(game, (double)Host.Field(game, "ShapeAngle") - kept);
+            },
+            delegate
+            {
+                int level = game.Level;
+                Host.Raise(game, "OnKeyDown", new KeyEventArgs(Keys.Return));
+                Assert.Equal(level + 1, game.Level);
+                Aim(game, (double)Host.Field(game, "ShapeAngle") + Math.PI - kept);
             },
             Wait,
             delegate

@@ -48,6 +48,20 @@ public class WindowTests
                 Assert.IsType<ITCrowdGame.Games.ShapeIn.ShapeIn>(Host.Game(form));
                 Assert.True(picker.IsDisposed);
             });
+
+        // A drag up that takes the first row above the top wraps it round to the bottom.
+        form = Host.NewForm();
+        Host.Run(form,
+            delegate
+            {
+                picker = Host.Game(form);
+                Host.Raise(picker, "OnMouseDown", Mouse(MouseButtons.Left, 200));
+                Host.Raise(picker, "OnMouseMove", Mouse(MouseButtons.Left, 150));
+                Host.Raise(picker, "OnMouseUp", Mouse(MouseButtons.Left, 150));
+                Host.Raise(picker, "OnMouseDown", Mouse(MouseButtons.Left, picker.Height - 30));
+                Host.Raise(picker, "OnClick", EventArgs.Empty);
+            },
+            delegate { Assert.IsType<Fall>(Host.Game(form)); });
     }
 
     [Fact]

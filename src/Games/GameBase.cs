@@ -82,7 +82,7 @@ namespace ITCrowdGame.Games
                 case GameProperties.GSensor_Emulation.XY:
                     return new GVector((double)(e.X - this.ScreenCenter.X) / (double)this.ScreenCenter.X * 9.8, (double)(e.Y - this.ScreenCenter.Y) / (double)this.ScreenCenter.Y * 9.8, 0);
                 case GameProperties.GSensor_Emulation.YZ:
-                    return new GVector(0, (double)(e.X - this.ScreenCenter.Y) / (double)this.ScreenCenter.Y * 9.8, (double)(e.Y - this.ScreenCenter.Y) / (double)this.ScreenCenter.Y * 9.8);
+                    return new GVector(0, (double)(e.X - this.ScreenCenter.X) / (double)this.ScreenCenter.X * 9.8, (double)(e.Y - this.ScreenCenter.Y) / (double)this.ScreenCenter.Y * 9.8);
                 case GameProperties.GSensor_Emulation.XZ:
                     return new GVector((double)(e.X - this.ScreenCenter.X) / (double)this.ScreenCenter.X * 9.8, 0, (double)(e.Y - this.ScreenCenter.Y) / (double)this.ScreenCenter.Y * 9.8);
                 default:
@@ -278,6 +278,8 @@ namespace ITCrowdGame.Games
             while (!IsQuiting)
             {
                 Application.DoEvents();
+                // Events may have disposed the game and its buffer.
+                if (IsQuiting) break;
                 this.ProcessGameAndInvalidate();
                 this.OnPaintInBuffer(GraphicBuffer);
                 currTick = Environment.TickCount;

@@ -44,8 +44,8 @@ namespace ITCrowdGame.Games
 				if (miu == null)
 					continue;
 				
-				// Items are 50 px apart and wrap around the screen height.
-				float offsetText = (i*50 + MenuOffset + MouseMenuOffset) % Height;
+				// Items are 50 px apart and wrap around the screen height, both ways.
+				float offsetText = ((i*50 + MenuOffset + MouseMenuOffset) % Height + Height) % Height;
 				e.Graphics.DrawString(miu.Text, new Font(FontFamily.GenericSerif, 30, FontStyle.Bold), new SolidBrush(Color.Blue), 5, offsetText);
 			}
 		}
@@ -98,7 +98,7 @@ namespace ITCrowdGame.Games
 			int selectedIndex = -1;
 			for(var i = 0 ; i < Menu.MenuItems.Count ; i++)
 			{
-				float offsetText = (i*50 + MenuOffset + MouseMenuOffset) % Height;
+				float offsetText = ((i*50 + MenuOffset + MouseMenuOffset) % Height + Height) % Height;
 				if (StartDragMousePosition.Y >= offsetText && StartDragMousePosition.Y < offsetText + 50)
 					selectedIndex = i;
 			}

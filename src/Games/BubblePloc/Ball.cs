@@ -126,10 +126,11 @@ namespace ITCrowdGame.Games.BubblePloc
                 {
                     this._kernelRadius = (int)this._radius;
                 }
-                else if (ITCrowdGame.Games.BubblePloc.BubblePloc.INITIAL_BALL_RADIUS < this._radius)
+                else if (ITCrowdGame.Games.BubblePloc.BubblePloc.INITIAL_BALL_RADIUS < this._radius && this._radius <= this._targetRadius)
                 {
                     // Once past the initial size, the filled kernel shrinks from the initial
-                    // radius toward half of it as the radius nears the target.
+                    // radius toward half of it as the radius nears the target. A ball shrinking
+                    // toward a smaller target keeps its kernel.
                     this._kernelRadius = (int)((1d - this._radius / this._targetRadius) * (ITCrowdGame.Games.BubblePloc.BubblePloc.INITIAL_BALL_RADIUS - ITCrowdGame.Games.BubblePloc.BubblePloc.INITIAL_BALL_RADIUS / 2d) + ITCrowdGame.Games.BubblePloc.BubblePloc.INITIAL_BALL_RADIUS / 2d);
                 }
             }

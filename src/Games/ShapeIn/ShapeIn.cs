@@ -214,10 +214,10 @@ namespace ITCrowdGame.Games.ShapeIn
             // The sensor angle is taken relative to where the drag started, plus the rotation kept
             // from earlier drags.
             var angleDegree = Math.Atan2(GVector.Y, GVector.X) - UserStartAngleViaScreen + UserCurrentDeltaAngle;
-            // Negative results are moved into [0, 2π) before the modulo, because % keeps the sign
-            // of the dividend.
+            // Negative results, however many turns below zero, are moved into [0, 2π) before the
+            // modulo, because % keeps the sign of the dividend.
             if (angleDegree < 0)
-                angleDegree = Angle.TwoPI + angleDegree;
+                angleDegree = Angle.TwoPI + angleDegree % Angle.TwoPI;
 			angleDegree %= Angle.TwoPI;
             UserAngleHistory.Add(Math.Round(angleDegree, 1));
             // Only the last four rounded angles are kept, so a confirm matches if the target was
