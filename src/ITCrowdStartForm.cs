@@ -124,7 +124,8 @@ namespace ITCrowdGame
 
         /// <summary>
         /// Each game type is instantiated once through its parameterless constructor only to read
-        /// its display name; the menu item keeps the Type so a fresh instance is built on click.
+        /// its display name, then disposed; the menu item keeps the Type so a fresh instance is
+        /// built on click.
         /// </summary>
         private void GenerateGamesMenu(Menu ParentMenu)
         {
@@ -140,6 +141,7 @@ namespace ITCrowdGame
             {
                 tempGame = (GameBase)tGame.GetConstructor(new Type[] { }).Invoke(null);
                 menuitem = new GameMenuItem() { Text = tempGame.Properties.Name, Game = tGame };
+                tempGame.Dispose();
                 menuitem.Click += new EventHandler(menuGame_Click);
                 ParentMenu.MenuItems.Add(menuitem);
             }

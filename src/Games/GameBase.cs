@@ -194,6 +194,7 @@ namespace ITCrowdGame.Games
             if (TimerPlayingTime != null) TimerPlayingTime.Dispose();
 
             if (GraphicBuffer != null) GraphicBuffer.Dispose();
+            if (_imgBuffer != null) _imgBuffer.Dispose();
             base.Dispose(disposing);
         }
 
@@ -207,6 +208,8 @@ namespace ITCrowdGame.Games
             Left = 0;
             Width = Parent.ClientSize.Width;
             Height = Parent.ClientSize.Height;
+            if (GraphicBuffer != null) GraphicBuffer.Dispose();
+            if (_imgBuffer != null) _imgBuffer.Dispose();
             _imgBuffer = new System.Drawing.Bitmap(Width, Height);
             GraphicBuffer = Graphics.FromImage(_imgBuffer);
             ScreenCenter.X = Width / 2;

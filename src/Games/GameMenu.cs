@@ -16,6 +16,8 @@ namespace ITCrowdGame.Games
 		Point StartDragMousePosition = new Point();
 		Point PreviousMousePosition = new Point();
 		Point MouseSpeed = new Point();
+		readonly Font ItemFont = new Font(FontFamily.GenericSerif, 30, FontStyle.Bold);
+		readonly SolidBrush ItemBrush = new SolidBrush(Color.Blue);
 		
 		public GameMenu(Menu menu)
 		{
@@ -46,7 +48,7 @@ namespace ITCrowdGame.Games
 				
 				// Items are 50 px apart and wrap around the screen height, both ways.
 				float offsetText = ((i*50 + MenuOffset + MouseMenuOffset) % Height + Height) % Height;
-				e.Graphics.DrawString(miu.Text, new Font(FontFamily.GenericSerif, 30, FontStyle.Bold), new SolidBrush(Color.Blue), 5, offsetText);
+				e.Graphics.DrawString(miu.Text, ItemFont, ItemBrush, 5, offsetText);
 			}
 		}
 		

@@ -37,11 +37,12 @@ namespace ITCrowdGame.UI
         #region IDisposable Members
 
         /// <summary>
-        /// Only the bitmap is released here; the ImageAttributes stays with the object.
+        /// Releases the bitmap and the ImageAttributes.
         /// </summary>
         void IDisposable.Dispose()
         {
             if (_image != null) _image.Dispose();
+            if (_attributes != null) _attributes.Dispose();
         }
 
         #endregion

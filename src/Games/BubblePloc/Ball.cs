@@ -199,7 +199,8 @@ namespace ITCrowdGame.Games.BubblePloc
         private void UpdateImpactFont(Graphics g)
         {
             this.ForceUpdateImpactFont = false;
-            this.ImpactFont = new Font(FontFamily.GenericSansSerif, ITCrowdGame.Games.BubblePloc.BubblePloc.INITIAL_BALL_RADIUS, FontStyle.Bold);
+            if (this.ImpactFont == null)
+                this.ImpactFont = new Font(FontFamily.GenericSansSerif, ITCrowdGame.Games.BubblePloc.BubblePloc.INITIAL_BALL_RADIUS, FontStyle.Bold);
             this.ImpactTextSize = g.MeasureString(this.Impact.ToString(), this.ImpactFont);
         }
 
@@ -282,6 +283,7 @@ namespace ITCrowdGame.Games.BubblePloc
                 public bool On;
                 private static readonly Brush LedBrushOn = new SolidBrush(Color.Red);
                 private static readonly Brush LedBrushOff = new SolidBrush(Color.DarkRed);
+                private static readonly Pen LedPen = new Pen(Color.White);
 
                 public void Paint(Graphics g, int X, int Y)
                 {
@@ -289,7 +291,7 @@ namespace ITCrowdGame.Games.BubblePloc
                     // equal to Radius.
                     Rectangle boundingBox = new Rectangle(X, Y, (int)Radius, (int)Radius);
                     g.FillEllipse(this.On ? Led.LedBrushOn : Led.LedBrushOff, boundingBox);
-                    g.DrawEllipse(new Pen(Color.White), boundingBox);
+                    g.DrawEllipse(Led.LedPen, boundingBox);
                 }
                 public float Radius = ITCrowdGame.Games.BubblePloc.BubblePloc.INITIAL_BALL_RADIUS / 2f;
             }
@@ -331,10 +333,12 @@ namespace ITCrowdGame.Games.BubblePloc
                     for (float i = 0; i < 10; i += 2f)
                     {
                         float _r = r - i;
-                        g.DrawEllipse(new Pen(Texture.Gradient(this.PerimeterColor, Color.Black, i / 10), 2), (int)(ball.X - _r), (int)(ball.Y - _r), (int)(_r * 2), (int)(_r * 2));
+                        using (Pen pen = new Pen(Texture.Gradient(this.PerimeterColor, Color.Black, i / 10), 2))
+                            g.DrawEllipse(pen, (int)(ball.X - _r), (int)(ball.Y - _r), (int)(_r * 2), (int)(_r * 2));
                     }
 
-                    g.DrawEllipse(new Pen(Flash ? Texture.Gradient(COLOR_FLASH, COLOR_ON, this._flashDuration / FLASH_DURATION) : this.PerimeterColor, 2), (int)(ball.X - ball.Radius), (int)(ball.Y - ball.Radius), ball.Diameter, ball.Diameter);
+                    using (Pen pen = new Pen(Flash ? Texture.Gradient(COLOR_FLASH, COLOR_ON, this._flashDuration / FLASH_DURATION) : this.PerimeterColor, 2))
+                        g.DrawEllipse(pen, (int)(ball.X - ball.Radius), (int)(ball.Y - ball.Radius), ball.Diameter, ball.Diameter);
 
                     if (Flash)
                     {
@@ -468,6 +472,8 @@ namespace ITCrowdGame.Games.BubblePloc
                     // next settled frame to Waiting.
                     if ((this.State & BallState.DetectingAndGrowing) == BallState.DetectingAndGrowing)
                         this.State = BallState.Delimiting;
+                    else if (this.State == Ball.BallState.Exploding)
+                        this.State = Ball.BallState.Exploded;
                     else if (this.IsGrowing)
                         this.State &= ~Ball.BallState.Growing;
                 }

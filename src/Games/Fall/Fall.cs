@@ -252,7 +252,7 @@ namespace ITCrowdGame.Games.Fall {
 	        numberOfSegmentVisible = (Height / _zoomFactor + 2) * 2;
 	        var res =
 	            new Point[2 * ((int)Math.Min(_currentSegment + numberOfSegmentVisible / 2 + 1, _tunnelLength - 1) -
-	                           Math.Max(_currentSegment - numberOfSegmentVisible / 2, 0))];
+	                           Math.Max(_currentSegment - numberOfSegmentVisible / 2, 0) + 2)];
 	        // Points are moved so the player position lands at the screen centre.
 	        var xOffset = -_position.X + ScreenCenter.X;
 			var yOffset = -_position.Y + ScreenCenter.Y;

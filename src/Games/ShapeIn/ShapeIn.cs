@@ -42,6 +42,7 @@ namespace ITCrowdGame.Games.ShapeIn
         private readonly Color BonusColorOK = Color.LimeGreen;
         private readonly Color BonusColorKO = Color.Red;
         private readonly SolidBrush ChronoBrush = new SolidBrush(Color.LimeGreen);
+        private readonly SolidBrush ShapeBrush = new SolidBrush(Color.Orange);
 
         private Point Center;
         private double ShapeAngle;
@@ -99,7 +100,7 @@ namespace ITCrowdGame.Games.ShapeIn
                     ShowChronoAlert = true;
                 }
                 // At zero both sounds play, because zero also satisfies this test.
-                if (Chrono <= CHRONO_ALERT)
+                if (Chrono >= 0 && Chrono <= CHRONO_ALERT)
                 {
                     GameHost.SoundPlayer.PlaySFX(ITCrowdGame.Properties.Resources.Dong);
                     ShowChronoAlert = true;
@@ -116,7 +117,7 @@ namespace ITCrowdGame.Games.ShapeIn
 		    // Vertex count is MINIMUM_SHAPE_SIDES + Level/2 + 1, for example 4 at level 1 and 6 at
 		    // level 4.
 		    for (int i = 0; i < MINIMUM_SHAPE_SIDES + (Level / 2) + 1 ; i++)
-                Shape.Add(new Point(random.Next(Width - 30) + 15, random.Next(Height - 30) - 15));
+                Shape.Add(new Point(random.Next(Width - 30) + 15, random.Next(Height - 30) + 15));
             
             // Random.Next has an exclusive upper bound, so at level 1 the range is (0,0) and the
             // shape stays still; at level 3 each axis takes -2..1 quarter-pixels per frame.
@@ -159,7 +160,7 @@ namespace ITCrowdGame.Games.ShapeIn
                     movingShapePosition.Y += movingShapeSpeed.Y;
                 }
 
-                e.Graphics.FillPolygon(new SolidBrush(Color.Orange), Shape.Shift(movingShapePosition));
+                e.Graphics.FillPolygon(ShapeBrush, Shape.Shift(movingShapePosition));
 
                 var Pen = new Pen(Color.White, 3);
                 // Green appears within 2π/40 (about 9°) of the target. This is only a visual hint,
@@ -167,6 +168,7 @@ namespace ITCrowdGame.Games.ShapeIn
                 if (Math.Abs(angleDegree - ShapeAngle) < Angle.TwoPI / 40)
                     Pen.Color = Color.Green;
                 e.Graphics.DrawPolygon(Pen, Polygon.Rotate(Shape.ToArray(), Center, angleDegree - ShapeAngle));
+                Pen.Dispose();
 
                 var chrono = "Chrono:" + Chrono;
                 SizeF sizeMeasure = e.Graphics.MeasureString(chrono, ScoreFont);
@@ -180,6 +182,7 @@ namespace ITCrowdGame.Games.ShapeIn
                     sizeMeasure = e.Graphics.MeasureString(chrono, fontChrono);
                     ChronoBrush.Color = Chrono > CHRONO_ALERT ? BonusColorOK : BonusColorKO;
                     e.Graphics.DrawString(chrono, fontChrono, ChronoBrush, Width / 2f - (sizeMeasure.Width / 2), Height / 2f - (sizeMeasure.Height / 2));
+                    fontChrono.Dispose();
                     // At zero the "crack" text shrinks more slowly (3 instead of 5 per frame), so
                     // it stays on screen longer.
                     ChronoAlertFontSize -= Chrono > 0 ? 5 : 3;
