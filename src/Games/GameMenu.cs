@@ -46,8 +46,8 @@ namespace ITCrowdGame.Games
 				if (miu == null)
 					continue;
 				
-				// Items are 50 px apart and wrap around the screen height, both ways.
-				float offsetText = ((i*50 + MenuOffset + MouseMenuOffset) % Height + Height) % Height;
+				// Items are 50 px apart and wrap around the screen height.
+				float offsetText = RowTop(i);
 				e.Graphics.DrawString(miu.Text, ItemFont, ItemBrush, 5, offsetText);
 			}
 		}
@@ -90,17 +90,25 @@ namespace ITCrowdGame.Games
 			MouseMenuOffset = 0;
 		}
 		
+		/// <summary>
+		/// Where row i is drawn: 50 px apart, scrolled, and wrapped into [0, Height) both ways.
+		/// </summary>
+		float RowTop(int i)
+		{
+			return ((i*50 + MenuOffset + MouseMenuOffset) % Height + Height) % Height;
+		}
+		
 		public event EventHandler OnSelectGame;
 		protected override void OnClick(EventArgs e)
 		{
 			base.OnClick(e);
 			
-			// The pressed row is the one drawn under the drag start: 50 px high, placed and wrapped
-			// as OnPaintInBuffer draws it.
+			// The pressed row is the one drawn under the drag start: 50 px high, where RowTop
+			// places it for OnPaintInBuffer.
 			int selectedIndex = -1;
 			for(var i = 0 ; i < Menu.MenuItems.Count ; i++)
 			{
-				float offsetText = ((i*50 + MenuOffset + MouseMenuOffset) % Height + Height) % Height;
+				float offsetText = RowTop(i);
 				if (StartDragMousePosition.Y >= offsetText && StartDragMousePosition.Y < offsetText + 50)
 					selectedIndex = i;
 			}
