@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using Sensors;
+using GCraoLib.Configuration;
 
 namespace ITCrowdGame.Games
 {
@@ -28,14 +29,14 @@ namespace ITCrowdGame.Games
 
         public int UserBestScored
         {
-            get { return (int)GCraoLib.Configuration.UserSettings.Get(Properties.Name + ".BestScore"); }
-            set { GCraoLib.Configuration.UserSettings.Set(Properties.Name + ".BestScore", value); }
+            get { return (int)UserSettings.Get(Properties.Name + ".BestScore"); }
+            set { UserSettings.Set(Properties.Name + ".BestScore", value); }
         }
 
         public int UserBestLevel
         {
-            get { return (int)GCraoLib.Configuration.UserSettings.Get(Properties.Name + ".BestLevel"); }
-            set { GCraoLib.Configuration.UserSettings.Set(Properties.Name + ".BestLevel", value); }
+            get { return (int)UserSettings.Get(Properties.Name + ".BestLevel"); }
+            set { UserSettings.Set(Properties.Name + ".BestLevel", value); }
         }
 
         /// <summary>
@@ -160,7 +161,7 @@ namespace ITCrowdGame.Games
 
         protected virtual void OnLoad(object sender, EventArgs e)
         {
-            GCraoLib.Configuration.UserSettings.DefineDefault(this.Properties.Name + ".BestScore", 0);
+            UserSettings.DefineDefault(this.Properties.Name + ".BestScore", 0);
 
             this.InitializeComponent();
             if (this.Parent != null)

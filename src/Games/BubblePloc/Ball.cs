@@ -5,10 +5,6 @@ using Microsoft.WindowsMobile.DirectX;
 
 using GCraoLib.Media.Imaging;
 
-using ITCrowdGame.Games.BubblePloc;
-
-using ITCrowdGame.Games;
-
 namespace ITCrowdGame.Games.BubblePloc
 {
     /// <summary>
@@ -19,7 +15,7 @@ namespace ITCrowdGame.Games.BubblePloc
     {
         private readonly BubblePloc Game;
         public Vector2 Speed;
-        private readonly Ball.Detector perimeter = new Ball.Detector();
+        private readonly Detector perimeter = new Detector();
         private Rectangle Bounds;
         public SolidBrush[] Brushes;
         public Pen Pen;
@@ -33,7 +29,7 @@ namespace ITCrowdGame.Games.BubblePloc
         private float _radius;
         private int _kernelRadius;
 
-        private Ball.BallState _state = Ball.BallState.Moving;
+        private BallState _state = BallState.Moving;
 
         [Flags]
         public enum BallState
@@ -56,12 +52,12 @@ namespace ITCrowdGame.Games.BubblePloc
 
         public bool IsGrowing
         {
-            get { return (this.State & Ball.BallState.Growing) == Ball.BallState.Growing; }
+            get { return (this.State & BallState.Growing) == BallState.Growing; }
         }
 
         public bool IsMoving
         {
-            get { return (this.State & Ball.BallState.Moving) == Ball.BallState.Moving; }
+            get { return (this.State & BallState.Moving) == BallState.Moving; }
         }
 
         private bool IsDetecting
@@ -70,13 +66,13 @@ namespace ITCrowdGame.Games.BubblePloc
             {
                 // Waiting is matched exactly because it shares no bits with Detecting or
                 // Delimiting.
-                return (this.State & Ball.BallState.Detecting) == BallState.Detecting 
-                || (this.State & Ball.BallState.Delimiting) == BallState.Delimiting
+                return (this.State & BallState.Detecting) == BallState.Detecting 
+                || (this.State & BallState.Delimiting) == BallState.Delimiting
                 || this.State == BallState.Waiting;
             }
         }
 
-        public Ball.BallState State
+        public BallState State
         {
             get { return this._state; }
             set { this._state = value; }
@@ -88,7 +84,7 @@ namespace ITCrowdGame.Games.BubblePloc
             {
                 // There is one brush per impact level, 0 through INITIAL_BALL_RESISTANCE, so
                 // Brushes[Impact] is always in range while Impact stays within that span.
-                this.Brushes = new SolidBrush[(ITCrowdGame.Games.BubblePloc.BubblePloc.INITIAL_BALL_RESISTANCE + 1)];
+                this.Brushes = new SolidBrush[BubblePloc.INITIAL_BALL_RESISTANCE + 1];
                 int NumCeldas = this.Brushes.Length;
                 for (int i = 0; i < NumCeldas; i++)
                 {
@@ -122,16 +118,16 @@ namespace ITCrowdGame.Games.BubblePloc
                 // The radius is truncated before doubling, so a radius of 7.9 gives a diameter of
                 // 14.
                 this._diameter = (int)value * 2;
-                if (ITCrowdGame.Games.BubblePloc.BubblePloc.INITIAL_BALL_RADIUS >= this._radius)
+                if (BubblePloc.INITIAL_BALL_RADIUS >= this._radius)
                 {
                     this._kernelRadius = (int)this._radius;
                 }
-                else if (ITCrowdGame.Games.BubblePloc.BubblePloc.INITIAL_BALL_RADIUS < this._radius && this._radius <= this._targetRadius)
+                else if (BubblePloc.INITIAL_BALL_RADIUS < this._radius && this._radius <= this._targetRadius)
                 {
                     // Once past the initial size, the filled kernel shrinks from the initial
                     // radius toward half of it as the radius nears the target. A ball shrinking
                     // toward a smaller target keeps its kernel.
-                    this._kernelRadius = (int)((1d - this._radius / this._targetRadius) * (ITCrowdGame.Games.BubblePloc.BubblePloc.INITIAL_BALL_RADIUS - ITCrowdGame.Games.BubblePloc.BubblePloc.INITIAL_BALL_RADIUS / 2d) + ITCrowdGame.Games.BubblePloc.BubblePloc.INITIAL_BALL_RADIUS / 2d);
+                    this._kernelRadius = (int)((1d - this._radius / this._targetRadius) * (BubblePloc.INITIAL_BALL_RADIUS - BubblePloc.INITIAL_BALL_RADIUS / 2d) + BubblePloc.INITIAL_BALL_RADIUS / 2d);
                 }
             }
         }
@@ -181,9 +177,9 @@ namespace ITCrowdGame.Games.BubblePloc
 
         private Vector2 _screenPosition;
         private bool ForceUpdateImpactFont = true;
-        private float _targetRadius = ITCrowdGame.Games.BubblePloc.BubblePloc.INITIAL_BALL_RADIUS;
+        private float _targetRadius = BubblePloc.INITIAL_BALL_RADIUS;
 
-        public Ball(ITCrowdGame.Games.BubblePloc.BubblePloc Game)
+        public Ball(BubblePloc Game)
         {
             this.Game = Game;
         }
@@ -200,7 +196,7 @@ namespace ITCrowdGame.Games.BubblePloc
         {
             this.ForceUpdateImpactFont = false;
             if (this.ImpactFont == null)
-                this.ImpactFont = new Font(FontFamily.GenericSansSerif, ITCrowdGame.Games.BubblePloc.BubblePloc.INITIAL_BALL_RADIUS, FontStyle.Bold);
+                this.ImpactFont = new Font(FontFamily.GenericSansSerif, BubblePloc.INITIAL_BALL_RADIUS, FontStyle.Bold);
             this.ImpactTextSize = g.MeasureString(this.Impact.ToString(), this.ImpactFont);
         }
 
@@ -255,9 +251,9 @@ namespace ITCrowdGame.Games.BubblePloc
                 // A larger target sets Growing, while a smaller one replaces the whole state with
                 // Exploding.
                 if (radius >= this.Radius)
-                    this.State |= Ball.BallState.Growing;
+                    this.State |= BallState.Growing;
                 else 
-                    this.State = Ball.BallState.Exploding;
+                    this.State = BallState.Exploding;
             }
         }
 
@@ -293,7 +289,7 @@ namespace ITCrowdGame.Games.BubblePloc
                     g.FillEllipse(this.On ? Led.LedBrushOn : Led.LedBrushOff, boundingBox);
                     g.DrawEllipse(Led.LedPen, boundingBox);
                 }
-                public float Radius = ITCrowdGame.Games.BubblePloc.BubblePloc.INITIAL_BALL_RADIUS / 2f;
+                public float Radius = BubblePloc.INITIAL_BALL_RADIUS / 2f;
             }
 
             private static readonly Color COLOR_FLASH = Color.LightYellow;
@@ -427,7 +423,7 @@ namespace ITCrowdGame.Games.BubblePloc
             list.Add(Pixel.DistanceExact(this._position, d));
             // The target radius becomes the gap to the nearest wall, floor, launcher base or ball
             // edge, so the bubble grows until it touches something.
-            list.Add(Pixel.DistanceExact(this._position, p) - ITCrowdGame.Games.BubblePloc.BubblePloc.BASE_LENGTH);
+            list.Add(Pixel.DistanceExact(this._position, p) - BubblePloc.BASE_LENGTH);
             foreach (Ball ball in this.Game.Balls)
             {
                 if (ball == this)
@@ -451,9 +447,9 @@ namespace ITCrowdGame.Games.BubblePloc
                 // Growing is added only to plain Moving or Detecting, so Exploding is never turned
                 // into a grow.
                 if (this.State == BallState.Moving)
-                    this.State |= Ball.BallState.Growing;
-                if (this.State == Ball.BallState.Detecting)
-                    this.State |= Ball.BallState.Growing;
+                    this.State |= BallState.Growing;
+                if (this.State == BallState.Detecting)
+                    this.State |= BallState.Growing;
 
                 this.ForceUpdateImpactFont = true;
 
@@ -472,20 +468,20 @@ namespace ITCrowdGame.Games.BubblePloc
                     // next settled frame to Waiting.
                     if ((this.State & BallState.DetectingAndGrowing) == BallState.DetectingAndGrowing)
                         this.State = BallState.Delimiting;
-                    else if (this.State == Ball.BallState.Exploding)
-                        this.State = Ball.BallState.Exploded;
+                    else if (this.State == BallState.Exploding)
+                        this.State = BallState.Exploded;
                     else if (this.IsGrowing)
-                        this.State &= ~Ball.BallState.Growing;
+                        this.State &= ~BallState.Growing;
                 }
                 else
                 {
-                    if (this.State == Ball.BallState.Delimiting)
+                    if (this.State == BallState.Delimiting)
                     {
-                        this.State = Ball.BallState.Waiting;
+                        this.State = BallState.Waiting;
                     }
-                    else if (this.State == Ball.BallState.Exploding)
+                    else if (this.State == BallState.Exploding)
                     {
-                        this.State = Ball.BallState.Exploded;
+                        this.State = BallState.Exploded;
                     }
                 }
             }
@@ -576,7 +572,7 @@ namespace ITCrowdGame.Games.BubblePloc
         private void StopAndDetect()
         {
             this.Speed = Vector2.Empty;
-            this.State = Ball.BallState.Detecting;
+            this.State = BallState.Detecting;
             this.SetTargetRadius(this.FindClosestElementDistance(), 2);
             this.UpdateCenter();
         }
@@ -640,7 +636,7 @@ namespace ITCrowdGame.Games.BubblePloc
 
                 // The hit that takes impact past the resistance resets it to 0 and starts the
                 // other ball's explosion.
-                if (ball.Impact > ITCrowdGame.Games.BubblePloc.BubblePloc.INITIAL_BALL_RESISTANCE)
+                if (ball.Impact > BubblePloc.INITIAL_BALL_RESISTANCE)
                 {
                     ball.Impact = 0;
 

@@ -6,6 +6,7 @@ namespace ITCrowdGame.Games.BubblePloc
     using System.Windows.Forms;
     using System.Collections.Generic;
     using GCraoLib.Media.Imaging;
+    using Microsoft.WindowsMobile.DirectX;
 
 	/// <summary>
 	/// Bubble launcher game: balls are launched and can be pushed while moving with a drag.
@@ -52,8 +53,8 @@ namespace ITCrowdGame.Games.BubblePloc
 		// The current ball we can act on.
 		internal Ball CurrentBall;
 
-		private Microsoft.WindowsMobile.DirectX.Vector2 StartCatchUp;
-		private Microsoft.WindowsMobile.DirectX.Vector2 EndCatchUp;
+		private Vector2 StartCatchUp;
+		private Vector2 EndCatchUp;
         private readonly Pen CatchUpPen = new Pen(Color.LimeGreen, 3);
         #endregion
 
@@ -95,7 +96,7 @@ namespace ITCrowdGame.Games.BubblePloc
             Launcher.Paint(gBuffer);
 
             // Vector2.Empty is used as "not set", so a drag starting at (0,0) is not drawn.
-            if (CurrentBall != null && CurrentBall.IsMoving && StartCatchUp != Microsoft.WindowsMobile.DirectX.Vector2.Empty && EndCatchUp != Microsoft.WindowsMobile.DirectX.Vector2.Empty)
+            if (CurrentBall != null && CurrentBall.IsMoving && StartCatchUp != Vector2.Empty && EndCatchUp != Vector2.Empty)
                 gBuffer.DrawLine(CatchUpPen, (int)StartCatchUp.X, (int)StartCatchUp.Y, (int)EndCatchUp.X, (int)EndCatchUp.Y);
         }
 		
@@ -106,7 +107,7 @@ namespace ITCrowdGame.Games.BubblePloc
                 return;
             // Touching launches a ball when none is active, and also starts the push drag.
             OnKeyDown(new KeyEventArgs(Keys.Return));
-            StartCatchUp = new Microsoft.WindowsMobile.DirectX.Vector2(e.X, e.Y);
+            StartCatchUp = new Vector2(e.X, e.Y);
 		}
 
         protected override void OnMouseMove(MouseEventArgs e)
@@ -114,7 +115,7 @@ namespace ITCrowdGame.Games.BubblePloc
             base.OnMouseMove(e);
             if (Paused)
                 return;
-            EndCatchUp = new Microsoft.WindowsMobile.DirectX.Vector2(e.X, e.Y);
+            EndCatchUp = new Vector2(e.X, e.Y);
         }
 
         protected override void OnMouseUp(MouseEventArgs e)
@@ -123,15 +124,15 @@ namespace ITCrowdGame.Games.BubblePloc
             if (Paused)
                 return;
             
-			if (CurrentBall != null && CurrentBall.IsMoving && StartCatchUp != Microsoft.WindowsMobile.DirectX.Vector2.Empty)
+			if (CurrentBall != null && CurrentBall.IsMoving && StartCatchUp != Vector2.Empty)
 			{
-                Microsoft.WindowsMobile.DirectX.Vector2 catchUpVector = new Microsoft.WindowsMobile.DirectX.Vector2(e.X, e.Y);
+                Vector2 catchUpVector = new Vector2(e.X, e.Y);
                 catchUpVector.Subtract(StartCatchUp);
 				CurrentBall.CatchUp(catchUpVector);
 			}
             // Clearing both points ends the drag, so a later move doesn't draw a stale line.
-            StartCatchUp = Microsoft.WindowsMobile.DirectX.Vector2.Empty;
-            EndCatchUp = Microsoft.WindowsMobile.DirectX.Vector2.Empty;
+            StartCatchUp = Vector2.Empty;
+            EndCatchUp = Vector2.Empty;
 		}
 		
 		protected override void OnKeyDown(KeyEventArgs e)
@@ -180,8 +181,8 @@ namespace ITCrowdGame.Games.BubblePloc
                 }
                 else
                 {
-                    StartCatchUp = Microsoft.WindowsMobile.DirectX.Vector2.Empty;
-                    EndCatchUp = Microsoft.WindowsMobile.DirectX.Vector2.Empty;
+                    StartCatchUp = Vector2.Empty;
+                    EndCatchUp = Vector2.Empty;
                 }
                 // A waiting ball is released so the launcher can resume and the next press
                 // launches again.

@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using Microsoft.WindowsMobile.DirectX;
-using ITCrowdGame.Games.BubblePloc;
 using GCraoLib.Media.Imaging;
 
 namespace ITCrowdGame.Games.BubblePloc
@@ -10,7 +9,7 @@ namespace ITCrowdGame.Games.BubblePloc
     /// The launcher is an IBall, so a moving ball can bounce off its base; it has a fixed impact
     /// and never explodes.
     /// </summary>
-    public class Launcher:ITCrowdGame.Games.BubblePloc.IBall
+    public class Launcher : IBall
     {
         private readonly BubblePloc Game;
         public bool Paused;
