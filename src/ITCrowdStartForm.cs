@@ -29,7 +29,7 @@ namespace ITCrowdGame
         /// CodeBase of the executing assembly gives its path; its directory plus a trailing
         /// backslash is the base for ResourcesFolder and the sound player.
         /// </summary>
-        public static readonly string ApplicationFolder = new FileInfo(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase).Directory.FullName + "\\";
+        public static readonly string ApplicationFolder = new FileInfo(Assembly.GetExecutingAssembly().GetName().CodeBase).Directory.FullName + "\\";
 
         public static readonly string ResourcesFolder = ApplicationFolder + @"Resources\";
 
@@ -150,7 +150,7 @@ namespace ITCrowdGame
         private void ITCrowdStartForm_Closing(object sender, CancelEventArgs e)
         {
             if (_currentGame != null) _currentGame.Dispose();
-            if (_sensor != null) ((IDisposable)_sensor).Dispose();
+            if (_sensor != null) _sensor.Dispose();
         }
 
         /// <summary>

@@ -81,11 +81,11 @@ namespace ITCrowdGame.Games
             switch (this.Properties.GSensor_EmulationByMouse)
             {
                 case GameProperties.GSensor_Emulation.XY:
-                    return new GVector((double)(e.X - this.ScreenCenter.X) / (double)this.ScreenCenter.X * 9.8, (double)(e.Y - this.ScreenCenter.Y) / (double)this.ScreenCenter.Y * 9.8, 0);
+                    return new GVector((double)(e.X - this.ScreenCenter.X) / this.ScreenCenter.X * 9.8, (double)(e.Y - this.ScreenCenter.Y) / this.ScreenCenter.Y * 9.8, 0);
                 case GameProperties.GSensor_Emulation.YZ:
-                    return new GVector(0, (double)(e.X - this.ScreenCenter.X) / (double)this.ScreenCenter.X * 9.8, (double)(e.Y - this.ScreenCenter.Y) / (double)this.ScreenCenter.Y * 9.8);
+                    return new GVector(0, (double)(e.X - this.ScreenCenter.X) / this.ScreenCenter.X * 9.8, (double)(e.Y - this.ScreenCenter.Y) / this.ScreenCenter.Y * 9.8);
                 case GameProperties.GSensor_Emulation.XZ:
-                    return new GVector((double)(e.X - this.ScreenCenter.X) / (double)this.ScreenCenter.X * 9.8, 0, (double)(e.Y - this.ScreenCenter.Y) / (double)this.ScreenCenter.Y * 9.8);
+                    return new GVector((double)(e.X - this.ScreenCenter.X) / this.ScreenCenter.X * 9.8, 0, (double)(e.Y - this.ScreenCenter.Y) / this.ScreenCenter.Y * 9.8);
                 default:
                     base.OnMouseMove(e);
                     return new GVector();

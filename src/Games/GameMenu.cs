@@ -79,7 +79,7 @@ namespace ITCrowdGame.Games
 			PreviousMousePosition.X = e.X;
 			PreviousMousePosition.Y = e.Y;
 			
-			MouseMenuOffset = (int)(e.Y - StartDragMousePosition.Y);
+			MouseMenuOffset = e.Y - StartDragMousePosition.Y;
 		}
 		
 		protected override void OnMouseUp(MouseEventArgs e)

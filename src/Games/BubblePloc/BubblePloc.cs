@@ -16,7 +16,7 @@ namespace ITCrowdGame.Games.BubblePloc
 		#region Properties
 		protected internal static float CATCHUP_INFLUENCE = 2f / 1000;
 		// The friction applied to the ball (whose speed is lowered by this coefficient)
-		protected internal static float FRICTION = (float)0.987;
+		protected internal static float FRICTION = 0.987f;
 		// The speed each time a ball is launch
 		protected internal static float INITIAL_SPEED = 7;
 		// The initial ball size
@@ -65,7 +65,7 @@ namespace ITCrowdGame.Games.BubblePloc
             var bounds = Screen.PrimaryScreen.Bounds;
             // The ball size scales with screen area: 240x320 gives 19. The static fields are
             // overwritten for every instance.
-            INITIAL_BALL_RADIUS = (bounds.Width * Screen.PrimaryScreen.Bounds.Height) / 4000;
+            INITIAL_BALL_RADIUS = (bounds.Width * bounds.Height) / 4000;
             BASE_LENGTH = (int)INITIAL_BALL_RADIUS;
             // Tube and base sizes are derived from the ball radius, so they must be set after it.
             TUBE_LENGTH = (int)(BASE_LENGTH * .95);

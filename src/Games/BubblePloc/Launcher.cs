@@ -34,7 +34,7 @@ namespace ITCrowdGame.Games.BubblePloc
         /// </summary>
         private const double MinimumAngle = 0.20943951023931953;
         private const double MaximumAngle = 2.9321531433504737;
-        private readonly Pen _tubePen = new Pen(Color.White, Convert.ToSingle(BubblePloc.TUBE_WIDTH));
+        private readonly Pen _tubePen = new Pen(Color.White, BubblePloc.TUBE_WIDTH);
         private readonly Pen _basePen = new Pen(Color.White, 1);
 
         public Launcher(BubblePloc Game)
@@ -57,11 +57,10 @@ namespace ITCrowdGame.Games.BubblePloc
             BulletDirection.Y = -BulletDirection.Y;
             // The ball spawns 2 pixels beyond the base radius, so it does not start out touching
             // the launcher.
-            Vector2 launcherPoint = BulletDirection * ((int)BubblePloc.BASE_LENGTH + 2);
+            Vector2 launcherPoint = BulletDirection * (BubblePloc.BASE_LENGTH + 2);
             Vector2 speed = BulletDirection * BubblePloc.INITIAL_SPEED;
 
-            Ball _ball;
-            _ball = new Ball(this.Game) 
+            Ball _ball = new Ball(this.Game) 
                 { 
                     Radius = 2F, 
                     X = this.Position.X + launcherPoint.X, 
@@ -88,7 +87,7 @@ namespace ITCrowdGame.Games.BubblePloc
         {
             pBuffer.DrawEllipse(this._basePen, (int)(this.Position.X - BubblePloc.BASE_LENGTH), (int)(this.Position.Y - BubblePloc.BASE_LENGTH), BubblePloc.BASE_LENGTH + BubblePloc.BASE_LENGTH, BubblePloc.BASE_LENGTH + BubblePloc.BASE_LENGTH);
 
-            Vector2 v = Angle.ToVector(LauncherAngle) * (float)BubblePloc.TUBE_LENGTH;
+            Vector2 v = Angle.ToVector(LauncherAngle) * BubblePloc.TUBE_LENGTH;
             // The +5 offset is applied to both ends so the tube is drawn slightly below the pivot.
             pBuffer.DrawLine(_tubePen, (int)this.Position.X, (int)this.Position.Y + 5, (int)(this.Position.X + v.X), (int)(this.Position.Y - v.Y + 5));
         }
