@@ -28,12 +28,12 @@ namespace ITCrowdGame.Games.BubblePloc
         /// This is π/120 per frame, so crossing the whole arc from MinimumAngle to MaximumAngle
         /// takes about 104 frames.
         /// </summary>
-        private double RotationSpeed = 0.02617993877991494;
+        private double RotationSpeed = Math.PI / 120;
         /// <summary>
         /// The swing stays between 12° and 168°, so the tube never lies flat along the floor.
         /// </summary>
-        private const double MinimumAngle = 0.20943951023931953;
-        private const double MaximumAngle = 2.9321531433504737;
+        private const double MinimumAngle = Math.PI / 15;
+        private const double MaximumAngle = Math.PI * 14 / 15;
         private readonly Pen _tubePen = new Pen(Color.White, BubblePloc.TUBE_WIDTH);
         private readonly Pen _basePen = new Pen(Color.White, 1);
 
