@@ -45,7 +45,7 @@ namespace ITCrowdGame
         private MenuItem menuItemQuit;
         private MenuItem menuItemSettings;
         private MenuItem menuItemHighScores;
-        private MenuItem menuItem2;
+        private MenuItem menuItemSeparatorAbout;
         private readonly IGSensor _sensor = GSensorFactory.CreateGSensor();
 
         public SoundPlayer SoundPlayer = new SoundPlayer(ResourcesFolder);
@@ -275,7 +275,7 @@ namespace ITCrowdGame
             this.menuItemSeparator = new System.Windows.Forms.MenuItem();
             this.menuItemSettings = new System.Windows.Forms.MenuItem();
             this.menuItemHighScores = new System.Windows.Forms.MenuItem();
-            this.menuItem2 = new System.Windows.Forms.MenuItem();
+            this.menuItemSeparatorAbout = new System.Windows.Forms.MenuItem();
             this.menuItemAbout = new System.Windows.Forms.MenuItem();
             this.menuItemQuit = new System.Windows.Forms.MenuItem();
             this.timerGSensor = new System.Windows.Forms.Timer();
@@ -292,7 +292,7 @@ namespace ITCrowdGame
             this.menuItemMenu.MenuItems.Add(this.menuItemSeparator);
             this.menuItemMenu.MenuItems.Add(this.menuItemSettings);
             this.menuItemMenu.MenuItems.Add(this.menuItemHighScores);
-            this.menuItemMenu.MenuItems.Add(this.menuItem2);
+            this.menuItemMenu.MenuItems.Add(this.menuItemSeparatorAbout);
             this.menuItemMenu.MenuItems.Add(this.menuItemAbout);
             this.menuItemMenu.MenuItems.Add(this.menuItemQuit);
             this.menuItemMenu.Text = "&Menu";
@@ -320,9 +320,9 @@ namespace ITCrowdGame
             this.menuItemHighScores.Text = "&Highscores...";
             this.menuItemHighScores.Click += new System.EventHandler(this.menuItemHighScores_Click);
             // 
-            // menuItem2
+            // menuItemSeparatorAbout
             // 
-            this.menuItem2.Text = "-";
+            this.menuItemSeparatorAbout.Text = "-";
             // 
             // menuItemAbout
             // 

@@ -42,13 +42,13 @@ namespace ITCrowdGame.Games
 			
 			for(var i = 0 ; i < Menu.MenuItems.Count ; i++)
 			{
-				var miu = Menu.MenuItems[i] as GameMenuItem;
-				if (miu == null)
+				var item = Menu.MenuItems[i] as GameMenuItem;
+				if (item == null)
 					continue;
 				
 				// Items are 50 px apart and wrap around the screen height.
 				float offsetText = RowTop(i);
-				e.Graphics.DrawString(miu.Text, ItemFont, ItemBrush, 5, offsetText);
+				e.Graphics.DrawString(item.Text, ItemFont, ItemBrush, 5, offsetText);
 			}
 		}
 		

@@ -135,7 +135,7 @@ namespace ITCrowdGame.Games.ShapeIn
 
             lock (this)
             {
-                var angleDegree = HandleUserInput();
+                var angle = HandleUserInput();
 
                 e.Graphics.Clear(BackgroundColor);
 
@@ -162,13 +162,13 @@ namespace ITCrowdGame.Games.ShapeIn
 
                 e.Graphics.FillPolygon(ShapeBrush, Shape.Shift(movingShapePosition));
 
-                var Pen = new Pen(Color.White, 3);
+                var pen = new Pen(Color.White, 3);
                 // Green appears within 2π/40 (about 9°) of the target. This is only a visual hint,
                 // and the test does not wrap around 0/2π.
-                if (Math.Abs(angleDegree - ShapeAngle) < Angle.TwoPI / 40)
-                    Pen.Color = Color.Green;
-                e.Graphics.DrawPolygon(Pen, Polygon.Rotate(Shape.ToArray(), Center, angleDegree - ShapeAngle));
-                Pen.Dispose();
+                if (Math.Abs(angle - ShapeAngle) < Angle.TwoPI / 40)
+                    pen.Color = Color.Green;
+                e.Graphics.DrawPolygon(pen, Polygon.Rotate(Shape.ToArray(), Center, angle - ShapeAngle));
+                pen.Dispose();
 
                 var chrono = "Chrono:" + Chrono;
                 SizeF sizeMeasure = e.Graphics.MeasureString(chrono, ScoreFont);
@@ -197,7 +197,7 @@ namespace ITCrowdGame.Games.ShapeIn
 		
 		private double HandleUserInput()
 		{
-            var angleDegree = 0.0;
+            var angle = 0.0;
 
             // A strong Z reading is treated as a confirm gesture; the vector is reset first so the
             // same reading doesn't confirm again on the next frame.
@@ -208,26 +208,26 @@ namespace ITCrowdGame.Games.ShapeIn
 		    }
             else
             if (Math.Abs(GVector.Z) < 8.5)
-                angleDegree = GetUserAngle();
-			return angleDegree;
+                angle = GetUserAngle();
+			return angle;
 		}
 
         private double GetUserAngle()
 		{
             // The sensor angle is taken relative to where the drag started, plus the rotation kept
             // from earlier drags.
-            var angleDegree = Math.Atan2(GVector.Y, GVector.X) - UserStartAngleViaScreen + UserCurrentDeltaAngle;
+            var angle = Math.Atan2(GVector.Y, GVector.X) - UserStartAngleViaScreen + UserCurrentDeltaAngle;
             // Negative results, however many turns below zero, are moved into [0, 2π) before the
             // modulo, because % keeps the sign of the dividend.
-            if (angleDegree < 0)
-                angleDegree = Angle.TwoPI + angleDegree % Angle.TwoPI;
-			angleDegree %= Angle.TwoPI;
-            UserAngleHistory.Add(Math.Round(angleDegree, 1));
+            if (angle < 0)
+                angle = Angle.TwoPI + angle % Angle.TwoPI;
+			angle %= Angle.TwoPI;
+            UserAngleHistory.Add(Math.Round(angle, 1));
             // Only the last four rounded angles are kept, so a confirm matches if the target was
             // crossed within the last few frames.
             if (UserAngleHistory.Count > 4)
                 UserAngleHistory.RemoveAt(0);
-            return angleDegree;
+            return angle;
 		}
 		
         protected override void OnDoubleClick(EventArgs e)
