@@ -20,7 +20,7 @@ namespace ITCrowdGame.Games.BubblePloc
         public SolidBrush[] Brushes;
         public Pen Pen;
 
-        private Font ImpactFont;
+        private readonly Font ImpactFont = new Font(FontFamily.GenericSansSerif, BubblePloc.INITIAL_BALL_RADIUS, FontStyle.Bold);
         private SizeF ImpactTextSize;
 
         private float _growSpeed;
@@ -195,8 +195,6 @@ namespace ITCrowdGame.Games.BubblePloc
         private void UpdateImpactFont(Graphics g)
         {
             this.ForceUpdateImpactFont = false;
-            if (this.ImpactFont == null)
-                this.ImpactFont = new Font(FontFamily.GenericSansSerif, BubblePloc.INITIAL_BALL_RADIUS, FontStyle.Bold);
             this.ImpactTextSize = g.MeasureString(this.Impact.ToString(), this.ImpactFont);
         }
 
